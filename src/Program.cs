@@ -18,7 +18,7 @@ static class Program
 
     private const string ResourceName = "ZallanexIT.RustDesk.exe";
     private const string ExpectedSha256 =
-        "eaedeb0088e687bf46f7c46a9c6ea5493ce51f3134dfd6acbedb47b5b9136274";
+        "e1d11fdcd4413d53fc87dcc91a64fb899bce50475b0ab7a3671fdaac8124f61f";
 
     private const string MutexName = "ZallanexITRemoteSupport";
 
