@@ -13,7 +13,8 @@ public class LauncherTests
 
     private Process Launch(bool withPath = true)
     {
-        var psi = new ProcessStartInfo("dotnet", "ZallanexITRemoteSupport.dll")
+        // The test host runs under dotnet, which starts the launcher as well.
+        var psi = new ProcessStartInfo(Environment.ProcessPath!, "ZallanexITRemoteSupport.dll")
         {
             WorkingDirectory = AppContext.BaseDirectory,
             RedirectStandardInput = true,
@@ -22,10 +23,7 @@ public class LauncherTests
         };
         psi.Environment["TMPDIR"] = _temp;
         if (!withPath)
-        {
-            psi.FileName = Environment.ProcessPath!; // the test host runs under dotnet
             psi.Environment.Remove("PATH");
-        }
         return Process.Start(psi)!;
     }
 
